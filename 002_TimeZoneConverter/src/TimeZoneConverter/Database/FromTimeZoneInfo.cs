@@ -1,0 +1,15 @@
+using Realms;
+
+namespace TimeZoneConverter.Database
+{
+    /// <summary>
+    /// Persisted by Realm. Id has no [PrimaryKey], so Realm does not enforce uniqueness.
+    /// </summary>
+    public class FromTimeZoneInfo : RealmObject
+    {
+        public int Id { get; set; }
+        public string TimeZoneName { get; set; }
+        public string LocaleName { get; set; }
+        public string UtcTime { get; set; }
+    }
+}
