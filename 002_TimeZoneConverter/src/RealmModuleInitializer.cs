@@ -1,6 +1,7 @@
 using System;
 internal class RealmModuleInitializer
 {
+    [System.Runtime.CompilerServices.ModuleInitializer]
     public static void Initialize()
     {
         // Only these two model types make up the default Realm schema.
