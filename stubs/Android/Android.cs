@@ -415,7 +415,6 @@ namespace Android.Support.V7.Widget
 
     public class SearchView : View
     {
-        internal string Query;
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
         public string QueryHint { get; set; }
 
@@ -429,7 +428,6 @@ namespace Android.Support.V7.Widget
 
         internal void SetQuery(string query)
         {
-            Query = query;
             QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs { NewText = query });
         }
 

@@ -65,9 +65,9 @@ namespace TimeZoneConverter
             _timeZoneConvert = new TimeZoneConvert(DateTime.Now, fromKey, DateTimeZoneProviders.Tzdb);
             if (from != null)
                 _timeZoneConvert.SetFromZone(fromKey, from.TimeZoneName);
-            foreach (var to in SaveTimeZoneOrm.Instance.GetToTimeZoneInfos())
-                _adapter.AddToTimeItem(GetToTimeItem(GetZoneKey(to.UtcTime, to.TimeZoneName), to.TimeZoneName, to.LocaleName), false);
             UpdateTimes();
+            foreach (var to in SaveTimeZoneOrm.Instance.GetToTimeZoneInfos())
+                _adapter.AddToTimeItem(GetToTimeItem(GetZoneKey(to.UtcTime, to.TimeZoneName), to.TimeZoneName, to.LocaleName));
 
             // First run: ask for the user's own zone.
             if (from == null)
