@@ -45,8 +45,8 @@ public class JobTests
         {
             var from = FromTime(screen);
             Assert.Contains("FromZone: UTC+09:00 (UTC+9)", screen);
-            Assert.Contains($"  0: {from:HH:mm} | {from:yyyy/MM/dd} | Japan | Asia/Tokyo\n", screen);
-            Assert.Contains($"  1: {from.AddHours(-14):HH:mm} | {from.AddHours(-14):yyyy/MM/dd} | UTC-05:00\n", screen);
+            Assert.Contains($"  0: {from:yyyy/MM/dd} | {from:HH:mm} | Japan | Asia/Tokyo\n", screen);
+            Assert.Contains($"  1: {from.AddHours(-14):yyyy/MM/dd} | {from.AddHours(-14):HH:mm} | UTC-05:00\n", screen);
         }
     }
 
@@ -65,9 +65,9 @@ public class JobTests
     {
         var screens = Phone(true, "type utc+09", "item 0", "tap AddButton", "type united states", "item 0", "pick 0",
             "tap FromDate", "date 2026 7 1", "tap FromTime", "time 12 0", "tap FromZone", "type britain", "item 0", "pick 0");
-        Assert.Contains("  0: 23:00 | 2026/06/30 | United States | America/New_York | DST\n", screens[^5]);
+        Assert.Contains("  0: 2026/06/30 | 23:00 | United States | America/New_York | DST\n", screens[^5]);
         Assert.Contains("FromZone: Europe/London (UTC+1) Britain (UK)", screens[^1]);
-        Assert.Contains("  0: 07:00 | 2026/07/01 | United States | America/New_York | DST\n", screens[^1]);
+        Assert.Contains("  0: 2026/07/01 | 07:00 | United States | America/New_York | DST\n", screens[^1]);
     }
 
     [Fact]

@@ -27,6 +27,7 @@ namespace TimeZoneConverter
         private Toolbar _toolbar;
         private ListView _listView;
         private List<SelectItem> _countryList = new List<SelectItem>();
+        private string _query;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -196,13 +197,15 @@ namespace TimeZoneConverter
 
         /// <summary>
         /// The list is cleared before loading so stale rows vanish. The XML is read off the UI
-        /// thread, and the adapter is swapped after the await.
+        /// thread, and the adapter is swapped after the await unless a newer query has started.
         /// </summary>
         private async void SetListView(string query)
         {
+            _query = query;
             _countryList = new List<SelectItem>();
             _listView.Adapter = new SelectCountryAdapter(this, _countryList);
             var result = await Task.Run(() => GetCountryList(query));
+            if (_query != query) return;
             // _countryList must stay the list the adapter shows, because clicks index into it by
             // position.
             _countryList = result;

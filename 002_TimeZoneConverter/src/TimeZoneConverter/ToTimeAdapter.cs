@@ -37,9 +37,9 @@ namespace TimeZoneConverter
             var toTimeStringItem = _items[position];
             var view = convertView ?? _context.LayoutInflater.Inflate(Resource.Layout.TimezoneInfo, null);
 
-            view.FindViewById<TextView>(Resource.Id.date).Text = toTimeStringItem.Time;
+            view.FindViewById<TextView>(Resource.Id.date).Text = toTimeStringItem.Date;
 
-            view.FindViewById<TextView>(Resource.Id.time).Text = toTimeStringItem.Date;
+            view.FindViewById<TextView>(Resource.Id.time).Text = toTimeStringItem.Time;
 
             // Visibility is set on every bind, so a recycled row drops the previous row's state.
             view.FindViewById<TextView>(Resource.Id.localName).Visibility = string.IsNullOrEmpty(toTimeStringItem.LocaleName)? ViewStates.Gone:ViewStates.Visible;
