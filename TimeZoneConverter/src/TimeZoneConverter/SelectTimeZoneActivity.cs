@@ -126,27 +126,27 @@ namespace TimeZoneConverter
         {
             var countryList = new List<SelectItem>();
             // Countries acquisition
-            using (var moviesReader = Resources.GetXml(Resource.Xml.CountrycodeXml))
+            using (var xmlReader = Resources.GetXml(Resource.Xml.CountrycodeXml))
             {
-                moviesReader.MoveToContent();
-                while (moviesReader.Read())
+                xmlReader.MoveToContent();
+                while (xmlReader.Read())
                 {
-                    switch (moviesReader.NodeType)
+                    switch (xmlReader.NodeType)
                     {
                         case XmlNodeType.Element:
-                            if (moviesReader.Name.Equals("country"))
+                            if (xmlReader.Name.Equals("country"))
                             {
                                 var selectItem = new SelectItem();
                                 // Attribute order is fixed: keyName must be first and countryName
                                 // second, otherwise the field stays null.
-                                if (moviesReader.MoveToFirstAttribute() && moviesReader.Name.Equals("keyName"))
+                                if (xmlReader.MoveToFirstAttribute() && xmlReader.Name.Equals("keyName"))
                                 {
-                                    selectItem.KeyName = moviesReader.Value;
+                                    selectItem.KeyName = xmlReader.Value;
                                 }
-                                moviesReader.MoveToNextAttribute();
-                                if (moviesReader.Name.Equals("countryName"))
+                                xmlReader.MoveToNextAttribute();
+                                if (xmlReader.Name.Equals("countryName"))
                                 {
-                                    selectItem.ListName = moviesReader.Value;
+                                    selectItem.ListName = xmlReader.Value;
                                 }
                                 // A null or empty query keeps every entry. Otherwise matching is a
                                 // case-insensitive substring test on ListName.
@@ -161,26 +161,26 @@ namespace TimeZoneConverter
             }
 
             // Timezone acquisition
-            using (var moviesReader = Resources.GetXml(Resource.Xml.StandardTimeZones))
+            using (var xmlReader = Resources.GetXml(Resource.Xml.StandardTimeZones))
             {
-                moviesReader.MoveToContent();
-                while (moviesReader.Read())
+                xmlReader.MoveToContent();
+                while (xmlReader.Read())
                 {
-                    switch (moviesReader.NodeType)
+                    switch (xmlReader.NodeType)
                     {
                         case XmlNodeType.Element:
-                            if (moviesReader.Name.Equals("standardTime"))
+                            if (xmlReader.Name.Equals("standardTime"))
                             {
                                 var selectItem = new SelectItem();
                                 // Same fixed order here: standardName first, then utcDate.
-                                if (moviesReader.MoveToFirstAttribute() && moviesReader.Name.Equals("standardName"))
+                                if (xmlReader.MoveToFirstAttribute() && xmlReader.Name.Equals("standardName"))
                                 {
-                                    selectItem.ListName = moviesReader.Value; ;
+                                    selectItem.ListName = xmlReader.Value; ;
                                 }
-                                moviesReader.MoveToNextAttribute();
-                                if (moviesReader.Name.Equals("utcDate"))
+                                xmlReader.MoveToNextAttribute();
+                                if (xmlReader.Name.Equals("utcDate"))
                                 {
-                                    selectItem.UtcDate = moviesReader.Value;
+                                    selectItem.UtcDate = xmlReader.Value;
                                 }
                                 if (string.IsNullOrEmpty(query) || selectItem.ListName.ToLower().Contains(query.ToLower()))
                                 {
@@ -283,10 +283,9 @@ namespace TimeZoneConverter
 
             builder.SetItems(zoneIdArray, (o, args) =>
             {
-                // This holds a zone id, not a country.
-                var country = zoneIdArray[args.Which];
+                var zoneId = zoneIdArray[args.Which];
                 var resultIntent = new Intent();
-                resultIntent.PutExtra("SELECTED_TIME_ZONE", country);
+                resultIntent.PutExtra("SELECTED_TIME_ZONE", zoneId);
 
                 var requestCode = Intent.GetIntExtra("REQUEST", 0);
 
