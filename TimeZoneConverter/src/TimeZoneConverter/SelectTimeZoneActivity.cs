@@ -18,7 +18,7 @@ using SearchView = Android.Support.V7.Widget.SearchView;
 
 namespace TimeZoneConverter
 {
-    [Activity(Label = "Select Time Zone", ParentActivity = (typeof(MainActivity)))]
+    [Activity(Label = "Select Time Zone", ParentActivity = typeof(MainActivity))]
     public class SelectTimeZoneActivity : AppCompatActivity
     {
         public const int RequestFromZone = 0x65;
@@ -175,7 +175,7 @@ namespace TimeZoneConverter
                                 // Same fixed order here: standardName first, then utcDate.
                                 if (xmlReader.MoveToFirstAttribute() && xmlReader.Name.Equals("standardName"))
                                 {
-                                    selectItem.ListName = xmlReader.Value; ;
+                                    selectItem.ListName = xmlReader.Value;
                                 }
                                 xmlReader.MoveToNextAttribute();
                                 if (xmlReader.Name.Equals("utcDate"))

@@ -63,7 +63,7 @@ namespace TimeZoneConverter.Util
             var dateInfo = infoTime.ToDateTimeUnspecified();
 
             // Offset in hours, for example +05:30 gives 19800000 / 3600000 = 5.5.
-            var utcOffSet = (decimal)infoTime.Offset.Milliseconds / new decimal(3600000);
+            var utcOffSet = (decimal)infoTime.Offset.Milliseconds / NodaConstants.MillisecondsPerHour;
             // Etc/GMT signs are inverted, so a stored Etc/GMT+5 is shown as UTC-5.
             var timeZoneInfo = _fromZoneString.Replace("Etc/GMT+", "UTC-").Replace("Etc/GMT-", "UTC+");
             return new TimeZoneConvertInfo { TimeZoneInfo = timeZoneInfo, DateTimeInfo = dateInfo, UtcOffSet = utcOffSet };
@@ -74,7 +74,7 @@ namespace TimeZoneConverter.Util
             var infoTime = Instant.FromDateTimeUtc(_utcDateTime).InZone(_toZone);
             var dateInfo = infoTime.ToDateTimeUnspecified();
 
-            var utcOffSet = (decimal)infoTime.Offset.Milliseconds / new decimal(3600000);
+            var utcOffSet = (decimal)infoTime.Offset.Milliseconds / NodaConstants.MillisecondsPerHour;
             var isDayLightSavingTime = infoTime.IsDaylightSavingTime();
 
             return new TimeZoneConvertInfo { TimeZoneInfo = _toZoneString, DateTimeInfo = dateInfo, UtcOffSet = utcOffSet, IsDayLightSavingTime = isDayLightSavingTime };
