@@ -12,7 +12,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class TimeZoneConverterTests
 {
     // Starts the phone, types the commands, and returns each screen it printed (the first is the start).
     private static string[] Phone(bool firstRun, params string[] commands)
